@@ -1,0 +1,10 @@
+using UnityEngine;
+
+public class BiomeManager : MonoSingleton<BiomeManager>
+{
+    public Biome Ocean;
+    public Biome Desert;
+    public Biome Grassland;
+    public Biome Plains;
+    public Biome Jungle;
+}

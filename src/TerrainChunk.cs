@@ -1,0 +1,116 @@
+using UnityEngine;
+
+public class Soil : Biome
+{
+
+}
+
+public class Terrain
+{
+    public int PaletteValue = -1;
+    public int FoliageValue = -1;
+    public int ClimateValue = -1;
+
+    public int PerlinValue = -1;
+
+    public Biome CurrentBiome;
+
+    public Color TerrainColor = Color.white;
+    public Vector2 TerrainUV;
+
+    public Vector2Int position;
+
+    public Terrain(int x, int y, Color c)
+    {
+        position = new Vector2Int(x, y);
+
+        CurrentBiome = GetBiome(x, y, c);
+
+        PaletteValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
+        FoliageValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
+        ClimateValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
+
+        PerlinValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
+
+        TerrainColor = GetTerrainColor(c);
+        TerrainUV = GetTerrainSpriteUV();
+    }
+
+    public bool SpawnSceneryObject()
+    {
+        int perlin = FoliageValue / (int)(Mathf.Pow(10, Utilities.IntegerLength(FoliageValue)) * .001f);
+
+
+        return perlin < CurrentBiome.SceneryDensity;
+    }
+
+    private Biome GetBiome(int x, int y, Color c)
+    {
+        if (c.r == c.g && c.g == c.b)
+        {
+            if (c.r < MonoSingleton<BiomeManager>.Instance.Ocean.MaximumAltitude)
+            {
+                return MonoSingleton<BiomeManager>.Instance.Ocean;
+            }
+            else if (c.r < MonoSingleton<BiomeManager>.Instance.Desert.MaximumAltitude)
+            {
+                return MonoSingleton<BiomeManager>.Instance.Desert;
+            }
+            else if (c.r < MonoSingleton<BiomeManager>.Instance.Grassland.MaximumAltitude)
+            {
+                return MonoSingleton<BiomeManager>.Instance.Grassland;
+            }
+        }
+
+        return MonoSingleton<BiomeManager>.Instance.Grassland;
+    }
+
+    private Vector2 GetTerrainSpriteUV()
+    {
+        switch (CurrentBiome.Palette)
+        {
+            case Biome.PaletteType.Ocean:
+                return MonoSingleton<BiomeManager>.Instance.Ocean.GetTerrainSpriteUV(PaletteValue);
+            case Biome.PaletteType.Desert:
+                return MonoSingleton<BiomeManager>.Instance.Desert.GetTerrainSpriteUV(PaletteValue);
+            case Biome.PaletteType.Grassland:
+                return MonoSingleton<BiomeManager>.Instance.Grassland.GetTerrainSpriteUV(PaletteValue);
+            default:
+                return MonoSingleton<BiomeManager>.Instance.Grassland.GetTerrainSpriteUV(PaletteValue);
+        }
+    }
+
+    private Color GetTerrainColor(Color c)
+    {
+        float minLight = .5f; // min brightness (50%)
+        float maxAlt = minLight;
+
+        //If is greyscale
+        if (c.r == c.g && c.g == c.b)
+        {
+            switch(CurrentBiome.Palette)
+            {
+                case Biome.PaletteType.Ocean:
+                    maxAlt = MonoSingleton<BiomeManager>.Instance.Ocean.MaximumAltitude;
+                    break;
+                case Biome.PaletteType.Desert:
+                    maxAlt = MonoSingleton<BiomeManager>.Instance.Desert.MaximumAltitude;
+                    break;
+                case Biome.PaletteType.Grassland:
+                    maxAlt = MonoSingleton<BiomeManager>.Instance.Grassland.MaximumAltitude;
+                    break;
+                default:
+                    maxAlt = MonoSingleton<BiomeManager>.Instance.Grassland.MaximumAltitude;
+                    break;
+            }
+        }
+        else
+        {
+            return Color.white;
+        }
+
+        float luminance = minLight + (float)c.r / (float)maxAlt * (1f - minLight);
+
+        return new Color(luminance, luminance, luminance);
+    }
+}
