@@ -5,6 +5,7 @@
  * minimum translation vector. While it checks, it switches the outline between red on a hit and
  * green on a miss.
  */
+using System.Collections.Generic;
 using UnityEngine;
 
 namespace Scripts.Collision
@@ -18,6 +19,8 @@ namespace Scripts.Collision
             enemyCollision = false;
             playerEffectsCollision = false;
             enemyEffectsCollision = false;
+
+            wallColliders = new List<WallCollider>(GameObject.FindObjectsOfType<WallCollider>());
 
             polygon = new Circle(transform.parent.GetComponent<EntityObject>().Radius, 16);
         }

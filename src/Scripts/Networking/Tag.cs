@@ -59,6 +59,9 @@ namespace Scripts.Networking
         /// Sent by the server to all clients to personally update the name of a player.
         UpdatePlayerName,
         /// Sent by the server to all clients to personally update the name of an enemy.
-        UpdateEnemyName
+        UpdateEnemyName,
+
+        /// Sent by the client to the server to use an ability at a point on the ground.
+        UsePlayerAbility
     }
 }
