@@ -193,10 +193,10 @@ public class NetworkPlayerManager : MonoSingleton<NetworkPlayerManager>
 
     /// <summary>
     /// Expects an int entity index followed by name characters to the end of the message, with at
-    /// least 21 bytes in all; an unknown index is ignored.
+    /// least the 4-byte index; an unknown index is ignored.
     /// </summary>
     private void UpdatePlayerName(DarkRiftReader reader) {
-        if(reader.Length < 4 + 8 + 4 + 4 + 1) {
+        if(reader.Length < 4) {
             Debug.LogWarning("Received malformed movement packet. " + reader.Length);
             return;
         }
