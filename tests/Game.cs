@@ -47,6 +47,10 @@ sealed class Game : IDisposable
 
     public PlayerObject Own => NetworkPlayerManager.Instance.PlayerObjects.Values.Single(p => p.ClientControlled);
 
+    /// <summary>The component of type T on a child of the given object.</summary>
+    public static T ChildOf<T>(Component parent) where T : Component =>
+        UnityEngine.Object.FindObjectsOfType<T>().Single(c => c.transform.parent == parent.transform);
+
     public string ServerLog { get { lock (serverLog) return serverLog.ToString(); } }
 
     public string[] Logs { get { lock (logs) return logs.ToArray(); } }
