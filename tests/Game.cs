@@ -37,10 +37,11 @@ sealed class Game : IDisposable
     }
 
     /// <summary>A game that has connected and holds its own player.</summary>
-    public static Game Connected()
+    public static Game Connected(Action beforeStart = null)
     {
         Game game = new Game();
         ExampleScene.Build();
+        beforeStart?.Invoke();
         Assert.True(game.RunUntil(() => NetworkPlayerManager.Instance.PlayerObjects.Count == 1 && CameraOrbit.Instance.enabled, 6));
         return game;
     }
