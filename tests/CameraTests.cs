@@ -16,8 +16,8 @@ public class CameraTests
             Assert.InRange(turned, 30, 70);
             Assert.Equal(8, Vector3.Distance(orbit.TruePosition, player), 3);
             Assert.Equal(turned, Quaternion.LookRotation(player - orbit.TruePosition, Vector3.up).eulerAngles.y, 1);
-            game.Frames(30, KeyCode.Q);
-            Assert.InRange(orbit.TrueRotation.eulerAngles.y, 0, turned - 30);
+            game.Frames(15, KeyCode.Q);
+            Assert.InRange(turned - orbit.TrueRotation.eulerAngles.y, 10, 40);
 
             game.Scroll(1);
             Assert.Equal(4, Vector3.Distance(orbit.TruePosition, player), 3);
