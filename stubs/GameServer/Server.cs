@@ -66,7 +66,6 @@ namespace GameServer
         }
 
         public int Port { get; private set; }
-        public int ClientCount { get { lock (sync) return peers.Count; } }
 
         public void Start()
         {

@@ -102,8 +102,6 @@ namespace UnityEngine
             float t = -o.y / d.y;
             if (t > maxDistance) return false;
             hitInfo.point = o + d * t;
-            hitInfo.normal = Vector3.up;
-            hitInfo.distance = t;
             return true;
         }
     }

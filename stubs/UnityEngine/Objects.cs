@@ -27,12 +27,8 @@ namespace UnityEngine
         public override int GetHashCode() => id;
         public override string ToString() => name + " (" + GetType().FullName + ")";
 
-        public static Object Instantiate(Object original) => Cloner.Clone(original, null, false, null, null);
-        public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => Cloner.Clone(original, null, false, position, rotation);
-        public static Object Instantiate(Object original, Transform parent) => Cloner.Clone(original, parent, true, null, null);
         public static T Instantiate<T>(T original) where T : Object => (T)Cloner.Clone(original, null, false, null, null);
         public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Cloner.Clone(original, null, false, position, rotation);
-        public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, position, rotation);
         public static T Instantiate<T>(T original, Transform parent) where T : Object => (T)Cloner.Clone(original, parent, true, null, null);
 
         public static void Destroy(Object obj, float t = 0f) => PlayerLoop.ScheduleDestroy(obj, t);
@@ -66,7 +62,6 @@ namespace UnityEngine
         bool active = true;
         Transform transformComponent;
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name) : this(name, false) { }
         public GameObject(string name, params Type[] components) : this(name, Array.IndexOf(components, typeof(RectTransform)) >= 0)
         {
@@ -118,11 +113,6 @@ namespace UnityEngine
             foreach (var c in components) if (c is T t) return t;
             return default;
         }
-        public Component GetComponent(Type type)
-        {
-            foreach (var c in components) if (type.IsInstanceOfType(c)) return c;
-            return null;
-        }
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -161,7 +151,6 @@ namespace UnityEngine
         public Transform transform => owner?.transform;
         public override string name { get => owner is null ? base.name : owner.name; set { if (owner is null) base.name = value; else owner.name = value; } }
         public T GetComponent<T>() => owner is null ? default : owner.GetComponent<T>();
-        public Component GetComponent(Type type) => owner?.GetComponent(type);
 
         internal void Attach(GameObject go)
         {
@@ -178,7 +167,6 @@ namespace UnityEngine
     {
         [SerializeField] bool m_Enabled = true;
         public bool enabled { get => m_Enabled; set => m_Enabled = value; }
-        public bool isActiveAndEnabled => m_Enabled && owner is not null && owner.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -216,7 +204,7 @@ namespace UnityEngine
         public ScriptableObject() { }
     }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         [SerializeField] Vector3 m_LocalPosition = Vector3.zero;
         [SerializeField] Quaternion m_LocalRotation = Quaternion.identity;
@@ -229,9 +217,6 @@ namespace UnityEngine
         public Vector3 localScale { get => m_LocalScale; set => m_LocalScale = value; }
 
         public Transform parent { get => parentTransform; set => SetParent(value, true); }
-        public int childCount => children.Count;
-        public Transform GetChild(int index) => children[index];
-        public IEnumerator GetEnumerator() => new List<Transform>(children).GetEnumerator();
 
         public Vector3 position
         {
@@ -244,10 +229,6 @@ namespace UnityEngine
             set => m_LocalRotation = parentTransform is null ? value : Quaternion.Inverse(parentTransform.rotation) * value;
         }
         public Vector3 lossyScale => parentTransform is null ? m_LocalScale : Mul(parentTransform.lossyScale, m_LocalScale);
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
-        public Vector3 forward => rotation * Vector3.forward;
-        public Vector3 up => rotation * Vector3.up;
-        public Vector3 right => rotation * Vector3.right;
 
         // World = parent's TRS applied to local, up the hierarchy.
         public Vector3 TransformPoint(Vector3 p)
@@ -280,7 +261,6 @@ namespace UnityEngine
             if (gameObject is not null) PlayerLoop.HierarchyChanged(gameObject, was);
         }
 
-        public void LookAt(Vector3 worldPosition) => LookAt(worldPosition, Vector3.up);
         public void LookAt(Vector3 worldPosition, Vector3 worldUp)
         {
             var dir = worldPosition - position;
@@ -325,8 +305,8 @@ namespace UnityEngine
 
     [AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
     [AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public TooltipAttribute(string tooltip) { } }
+    [AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
 
     // Instantiate's copying: hierarchy, components, clonable fields with references inside the copy remapped.
     internal static class Cloner

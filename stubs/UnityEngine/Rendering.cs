@@ -38,7 +38,6 @@ namespace UnityEngine
             set { var p = m_Positions; Array.Resize(ref p, Math.Max(0, value)); m_Positions = p; }
         }
         public void SetPositions(Vector3[] positions) => Array.Copy(positions, m_Positions, Math.Min(positions.Length, m_Positions.Length));
-        public void SetPosition(int index, Vector3 position) => m_Positions[index] = position;
         public Vector3 GetPosition(int index) => m_Positions[index];
     }
 
@@ -68,9 +67,7 @@ namespace UnityEngine
     public class Material : Object
     {
         public Material() { }
-        public Material(Material source) { mainTexture = source.mainTexture; color = source.color; name = source.name; }
         public Texture mainTexture { get; set; }
-        public Color color { get; set; } = Color.white;
     }
 
     public class Texture : Object
@@ -105,22 +102,15 @@ namespace UnityEngine
                 Array.Copy(pixels, (y + row) * width + x, block, row * blockWidth, blockWidth);
             return block;
         }
-        public void Apply() { }
     }
 
     public sealed class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture, rect = rect, pivot = pivot };
+        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone => true;
-        public float progress => 1f;
-    }
+    public class AsyncOperation : YieldInstruction { }
 }
 
 namespace UnityEngine.Tilemaps
@@ -130,7 +120,6 @@ namespace UnityEngine.Tilemaps
     public class Tile : TileBase
     {
         public Sprite sprite;
-        public Color color = Color.white;
     }
 
     public sealed class Tilemap : Behaviour

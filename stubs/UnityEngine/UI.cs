@@ -15,11 +15,7 @@ namespace UnityEngine.UI
         public virtual string text { get => m_Text; set => m_Text = value; }
     }
 
-    public class Image : Graphic
-    {
-        [SerializeField] Sprite m_Sprite;
-        public Sprite sprite { get => m_Sprite; set => m_Sprite = value; }
-    }
+    public class Image : Graphic { }
 
     public class Button : UIBehaviour { }
 }

@@ -178,11 +178,7 @@ namespace DarkRift.Client
         public MessageReceivedEventArgs(Message message, SendMode sendMode)
         {
             this.message = message.Clone();
-            SendMode = sendMode;
         }
-
-        public ushort Tag => message.Tag;
-        public SendMode SendMode { get; }
 
         /// <summary>Every call returns its own copy, so each reader may dispose it.</summary>
         public Message GetMessage() => message.Clone();

@@ -47,8 +47,6 @@ namespace DarkRift.Client.Unity
 
         public bool SendMessage(Message message, SendMode sendMode) => Client.SendMessage(message, sendMode);
 
-        public void Disconnect() => Client.Disconnect();
-
         private void Update()
         {
             while (mainThread.TryDequeue(out System.Action action)) action();
