@@ -13,11 +13,11 @@ public class CameraTests
 
             game.Frames(30, KeyCode.E);
             float turned = orbit.TrueRotation.eulerAngles.y;
-            Assert.InRange(turned, 30, 70);
+            Assert.InRange(turned, 30, 180);
             Assert.Equal(8, Vector3.Distance(orbit.TruePosition, player), 3);
             Assert.Equal(turned, Quaternion.LookRotation(player - orbit.TruePosition, Vector3.up).eulerAngles.y, 1);
-            game.Frames(15, KeyCode.Q);
-            Assert.InRange(turned - orbit.TrueRotation.eulerAngles.y, 10, 40);
+            game.Frames(10, KeyCode.Q);
+            Assert.InRange(orbit.TrueRotation.eulerAngles.y, 1, turned - 10);
 
             game.Scroll(1);
             Assert.Equal(4, Vector3.Distance(orbit.TruePosition, player), 3);

@@ -1,3 +1,4 @@
+using System.Diagnostics;
 using DarkRift.Client.Unity;
 using UnityEngine;
 using Xunit;
@@ -25,8 +26,9 @@ public class EffectTests
             // Pushed ahead by the round trip, then moving on at 4 units a second.
             Assert.InRange(fireball.transform.position.x, 64 + 4 * rtt, 64 + 4 * rtt + 4 * 0.2f);
             float x = fireball.transform.position.x;
+            Stopwatch clock = Stopwatch.StartNew();
             game.Frames(30);
-            Assert.InRange(fireball.transform.position.x - x, 1.5f, 2.5f);
+            Assert.Equal(4 * clock.Elapsed.TotalSeconds, fireball.transform.position.x - x, 0.3);
 
             // The sprite is a billboard rolled to the heading (0, 1), standing around the effect.
             SpriteRenderer sprite = Game.ChildOf<SpriteRenderer>(fireball);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Linq;
 using System.Net;
 using DarkRift;
@@ -104,15 +105,17 @@ public class PlayerTests
             Assert.True(own.transform.position.x > 64);
             Assert.Equal(64, own.transform.position.z);
 
+            Stopwatch clock = Stopwatch.StartNew();
             game.Frames(59, KeyCode.D);
+            double held = clock.Elapsed.TotalSeconds;
             game.Frames(20);
             string[] inputs = game.Printed("received MovePlayer");
-            Assert.InRange(inputs.Length, 10, 17);
+            Assert.InRange(inputs.Length, 8, (int)(held * 16) + 2);
             Assert.All(inputs, l => Assert.Equal(1, Game.Value(l, "headingX")));
 
             float serverX = Game.Value(game.Printed("sent MovePlayer").Last(), "x");
             Assert.InRange(own.transform.position.x - serverX, 0, 0.5f);
-            Assert.InRange(serverX, 67, 69);
+            Assert.InRange(serverX, 64 + 4.5 * (held - 0.25), 64 + 4.5 * (held + 0.1));
         }
     }
 

@@ -204,7 +204,7 @@ namespace UnityEngine
             if (routine is null) throw new NullReferenceException("routine is null");
             if (!owner.gameObject.activeInHierarchy)
             {
-                Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+                Debug.LogError("Coroutine couldn't be started because the game object '" + owner.name + "' is inactive!");
                 return null;
             }
             var c = new Coroutine { owner = owner, routine = routine, methodName = methodName };
