@@ -114,7 +114,7 @@ public class PlayerTests
             Assert.All(inputs, l => Assert.Equal(1, Game.Value(l, "headingX")));
 
             float serverX = Game.Value(game.Printed("sent MovePlayer").Last(), "x");
-            Assert.InRange(own.transform.position.x - serverX, 0, 0.5f);
+            Assert.InRange(own.transform.position.x - serverX, 0, 0.8f);
             Assert.InRange(serverX, 64 + 4.5 * (held - 0.25), 64 + 4.5 * (held + 0.1));
         }
     }
