@@ -46,7 +46,6 @@ namespace UnityEngine
                 case "Vertical": return Axis(KeyCode.W, KeyCode.UpArrow, KeyCode.S, KeyCode.DownArrow);
                 case "Mouse ScrollWheel": return scroll;
                 case "Mouse X": return mouse.x - previousMouse.x;
-                case "Mouse Y": return mouse.y - previousMouse.y;
                 default: throw new ArgumentException("Input Axis " + axisName + " is not setup.");
             }
         }

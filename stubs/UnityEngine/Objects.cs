@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
-using System.Runtime.CompilerServices;
 using System.Threading;
 
 namespace UnityEngine
@@ -17,7 +16,6 @@ namespace UnityEngine
 
         public virtual string name { get => objectName; set => objectName = value; }
         public int GetInstanceID() => id;
-        internal void NewId() => id = Interlocked.Increment(ref lastId);
 
         static bool IsNull(Object o) => o is null || o.destroyed;
         public static bool operator ==(Object a, Object b) => IsNull(a) || IsNull(b) ? IsNull(a) && IsNull(b) : ReferenceEquals(a, b);
@@ -158,9 +156,6 @@ namespace UnityEngine
             go.components.Add(this);
             if (this is Camera cam) PlayerLoop.Cameras.Add(cam);
         }
-
-        // Copies the clonable fields of an original (Instantiate); built-in components keep their data in [SerializeField] fields.
-        internal virtual void CopyFrom(Component original, Dictionary<Object, Object> map) => Cloner.CopyFields(original, this, map);
     }
 
     public class Behaviour : Component
@@ -246,8 +241,6 @@ namespace UnityEngine
         public void SetParent(Transform parent, bool worldPositionStays)
         {
             if (ReferenceEquals(parent, parentTransform)) return;
-            for (var t = parent; t is not null; t = t.parentTransform)
-                if (ReferenceEquals(t, this)) { Debug.LogError("Cannot make a transform a child of itself or of its own child."); return; }
             var wp = position; var wr = rotation; var ws = lossyScale;
             bool was = gameObject is not null && gameObject.activeInHierarchy;
             parentTransform?.children.Remove(this);
@@ -315,27 +308,18 @@ namespace UnityEngine
 
         internal static Component Create(Type type)
         {
-            Component c;
-            try { c = (Component)Activator.CreateInstance(type, true); }
-            catch (MissingMethodException) { c = (Component)RuntimeHelpers.GetUninitializedObject(type); c.NewId(); }
-            return c;
+            return (Component)Activator.CreateInstance(type, true);
         }
 
         internal static Object Clone(Object original, Transform parent, bool useParent, Vector3? position, Quaternion? rotation)
         {
             if (original is null || original.destroyed) throw new ArgumentException("The Object you want to instantiate is null.");
-            var srcRoot = original as GameObject ?? (original as Component)?.gameObject;
-            if (srcRoot is null)
-            {
-                var copy = (Object)typeof(object).GetMethod("MemberwiseClone", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(original, null);
-                copy.NewId();
-                copy.name = original.name + "(Clone)";
-                return copy;
-            }
+            var srcRoot = original as GameObject ?? ((Component)original).gameObject;
             var map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
             var root = CreateCopy(srcRoot, map);
             foreach (var pair in map)
-                if (pair.Key is Component from) ((Component)pair.Value).CopyFrom(from, map);
+                // Built-in components keep their data in [SerializeField] fields, so they are copied alike.
+                if (pair.Key is Component from) CopyFields(from, pair.Value, map);
             root.name = srcRoot.name + "(Clone)";
             var rt = root.transform;
             if (useParent)

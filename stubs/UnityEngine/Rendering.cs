@@ -149,12 +149,6 @@ namespace UnityEngine.Tilemaps
                 return new BoundsInt(lo.x, lo.y, lo.z, hi.x - lo.x + 1, hi.y - lo.y + 1, hi.z - lo.z + 1);
             }
         }
-
-        internal override void CopyFrom(Component original, Dictionary<Object, Object> map)
-        {
-            base.CopyFrom(original, map);
-            tiles = new Dictionary<Vector3Int, TileBase>(((Tilemap)original).tiles);
-        }
     }
 }
 
