@@ -130,7 +130,7 @@ public class CameraOrbit : MonoSingleton<CameraOrbit>
     private void SmoothCamera() {
         // Each frame closes deltaTime * 5 of the remaining gap, about 8% at 60 fps, so the camera
         // lags and eases toward the target pose.
-        transform.position = Vector3.Slerp(transform.position, TruePosition, Time.deltaTime * 5);
+        transform.position = Vector3.Lerp(transform.position, TruePosition, Time.deltaTime * 5);
         transform.rotation = Quaternion.Slerp(transform.rotation, TrueRotation, Time.deltaTime * 5);
     }
 
@@ -143,6 +143,8 @@ public class CameraOrbit : MonoSingleton<CameraOrbit>
                 TruePosition = Target.position + new Vector3(0, distance * Mathf.Cos(45 * Mathf.Deg2Rad), -distance * Mathf.Sin(45 * Mathf.Deg2Rad));
             } else {
                 TrueRotation.eulerAngles = new Vector3(45, 0, 0);
+                x = TrueRotation.eulerAngles.y;
+                y = TrueRotation.eulerAngles.x;
             }
         }
     }

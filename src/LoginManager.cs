@@ -151,9 +151,10 @@ public class LoginManager : MonoSingleton<LoginManager>
         // If the config file exists, load from it.
         if (File.Exists(path))
         {
-            Stream stream = new FileStream(path, FileMode.Open);
-            config = (ConfigSettings)serializer.Deserialize(stream);
-            stream.Close();
+            using (Stream stream = new FileStream(path, FileMode.Open))
+            {
+                config = (ConfigSettings)serializer.Deserialize(stream);
+            }
         }
 
         // The file is always rewritten, so the first run creates it with the defaults. The
@@ -204,9 +205,10 @@ public class LoginManager : MonoSingleton<LoginManager>
         // If the config file exists, load from it.
         if (File.Exists(path))
         {
-            Stream stream = new FileStream(path, FileMode.Open);
-            user = (UserSettings)serializer.Deserialize(stream);
-            stream.Close();
+            using (Stream stream = new FileStream(path, FileMode.Open))
+            {
+                user = (UserSettings)serializer.Deserialize(stream);
+            }
         }
 
         if(user.RandomizeName)

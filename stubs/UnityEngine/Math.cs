@@ -71,6 +71,7 @@ namespace UnityEngine
         public static float Dot(Vector3 a, Vector3 b) => a.x * b.x + a.y * b.y + a.z * b.z;
         public static Vector3 Cross(Vector3 a, Vector3 b) => new Vector3(a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x);
         public static float Distance(Vector3 a, Vector3 b) => (a - b).magnitude;
+        public static Vector3 Lerp(Vector3 a, Vector3 b, float t) => LerpUnclamped(a, b, Mathf.Clamp01(t));
         public static Vector3 LerpUnclamped(Vector3 a, Vector3 b, float t) => new Vector3(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t);
 
         // Unsigned angle in degrees (0..180), 0 when either vector is (nearly) zero.
@@ -90,27 +91,6 @@ namespace UnityEngine
             float sq = d.sqrMagnitude;
             if (sq == 0f || (maxDistanceDelta >= 0f && sq <= maxDistanceDelta * maxDistanceDelta)) return target;
             return current + d / (float)Math.Sqrt(sq) * maxDistanceDelta;
-        }
-
-        // Direction turns along the great circle, length goes linearly.
-        public static Vector3 Slerp(Vector3 a, Vector3 b, float t)
-        {
-            t = Mathf.Clamp01(t);
-            float ma = a.magnitude, mb = b.magnitude;
-            if (ma < kEpsilon || mb < kEpsilon) return LerpUnclamped(a, b, t);
-            Vector3 na = a / ma, nb = b / mb;
-            float dot = Mathf.Clamp(Dot(na, nb), -1f, 1f);
-            if (dot > 0.9995f) return LerpUnclamped(a, b, t);
-            Vector3 perp;
-            if (dot < -0.9995f)
-            {
-                // Opposite directions: any axis at right angles to a will do.
-                perp = Cross(na, Math.Abs(na.x) < 0.9f ? right : up).normalized;
-            }
-            else perp = (nb - na * dot).normalized;
-            double ang = Math.Acos(dot) * t;
-            Vector3 dir = na * (float)Math.Cos(ang) + perp * (float)Math.Sin(ang);
-            return dir * (ma + (mb - ma) * t);
         }
 
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
