@@ -1,7 +1,7 @@
 /*
  * Reuses GameObjects of one prefab. Spawn pops an inactive instance or, when none remain,
- * instantiates a new one and records it in instances by instance ID. Despawn deactivates an object
- * and pushes it back onto the inactive stack.
+ * instantiates a new one and records it in instances by instance ID, and returns it active.
+ * Despawn deactivates an object and pushes it back onto the inactive stack.
  */
 using System.Collections.Generic;
 
@@ -43,6 +43,7 @@ public class Pool {
 
         instance.transform.position = position;
         instance.transform.rotation = rotation;
+        instance.SetActive(true);
         
         return instance;
     }

@@ -38,7 +38,7 @@ public class Terrain
 
     public bool SpawnSceneryObject()
     {
-        int perlin = FoliageValue / (int)(Mathf.Pow(10, Utilities.IntegerLength(FoliageValue)) * .001f);
+        int perlin = FoliageValue / Mathf.Max(1, (int)(Mathf.Pow(10, Utilities.IntegerLength(FoliageValue)) * .01f));
 
 
         return perlin < CurrentBiome.SceneryDensity;

@@ -193,12 +193,14 @@ public class TerrainManager : MonoSingleton<TerrainManager>
     private void LoadWorldChunk(int x, int y)
     {
         if (x < 0 || y < 0) return;
+        if ((x + 1) * WorldChunk.TerrainSize > universe.texture.width || (y + 1) * WorldChunk.TerrainSize > universe.texture.height) return;
 
         Color[] chunkPixels = universe.texture.GetPixels(x * WorldChunk.TerrainSize, y * WorldChunk.TerrainSize, WorldChunk.TerrainSize, WorldChunk.TerrainSize);
         GameObject terrainMesh = pools[terrainPrefab].Spawn(new Vector3(x * WorldChunk.TerrainSize, 0f, y * WorldChunk.TerrainSize), Quaternion.identity);
 
         if (!TerrainMeshes.TryAdd(new Vector2Int(x, y), terrainMesh))
         {
+            Despawn(terrainMesh, terrainPrefab);
             return;
         }
 

@@ -518,7 +518,7 @@ public class TerrainMesh : MonoBehaviour
         sUv[vStart] =       (new Vector2(outerEdge, outerEdge) + pos) * uvScale; //0
         sUv[vStart + 1] =   (new Vector2(outerEdge, innerEdge) + pos) * uvScale; //1
         sUv[vStart + 2] =   (new Vector2(innerEdge, innerEdge) + pos) * uvScale; //2
-        sUv[vStart + 3] =   (new Vector2(1, outerEdge) + pos) * uvScale; //3
+        sUv[vStart + 3] =   (new Vector2(innerEdge, outerEdge) + pos) * uvScale; //3
     }
 
     private void SetTileColor(int x, int z, Color color)

@@ -12,20 +12,21 @@ public class Utilities
     public static int DecimalLength(float f)
     {
         string f_str = f.ToString();
+        if (f_str.IndexOf(".") < 0) return 0;
         return f_str.Substring(f_str.IndexOf(".") + 1).Length;
     }
 
     public static int IntegerLength(int i)
     {
         string f_str = i.ToString();
-        return f_str.Length + 1;
+        return f_str.Length;
     }
 
     public static bool WithinSquareDistance(Vector3 a, Vector3 b, float distance)
     {
-        if (Mathf.Abs(a.x - b.x) > distance || Mathf.Abs(a.y - b.y) > distance || Mathf.Abs(a.z - b.z) > distance) return true;
+        if (Mathf.Abs(a.x - b.x) > distance || Mathf.Abs(a.y - b.y) > distance || Mathf.Abs(a.z - b.z) > distance) return false;
 
-        return false;
+        return true;
     }
 
 

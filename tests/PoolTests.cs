@@ -26,6 +26,7 @@ public class PoolTests
 
         Assert.Same(first, pool.Spawn(new Vector3(1, 2, 3), Quaternion.identity));
         Assert.Equal(new Vector3(1, 2, 3), first.transform.position);
+        Assert.True(first.activeSelf);
 
         GameObject third = pool.Spawn(Vector3.zero, Quaternion.identity);
         Assert.NotSame(first, third);

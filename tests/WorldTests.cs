@@ -32,7 +32,23 @@ public class WorldTests
             GameObject[] arrived = TerrainManager.Instance.TerrainMeshes.Where(c => c.Key.x > 10).Select(c => c.Value).ToArray();
             Assert.Equal(leaving.OrderBy(o => o.GetInstanceID()), arrived.OrderBy(o => o.GetInstanceID()));
             Assert.DoesNotContain(TerrainManager.Instance.SceneryTiles.Keys, tile => tile.x < 64);
+
+            // At the map's edges only the chunks on the map load, with the corner tile's scenery.
+            game.ServerSays("MovePlayer i:1 l:1000001 f:124 f:64 b:1");
+            Assert.Equal(Around(15, 8).Where(c => c.x < 16), Loaded());
+            game.ServerSays("MovePlayer i:1 l:1000002 f:4 f:4 b:1");
+            Assert.Equal(Around(0, 0).Where(c => c.x >= 0 && c.y >= 0), Loaded());
+            Assert.True(TerrainManager.Instance.SceneryTiles.ContainsKey(new Vector2Int(0, 0)));
         }
+    }
+
+    [Fact]
+    public void UtilitiesCountDigitsAndTellPointsWithinASquareDistance()
+    {
+        Assert.Equal(0, Utilities.DecimalLength(3f));
+        Assert.Equal(1, Utilities.IntegerLength(7));
+        Assert.True(Utilities.WithinSquareDistance(new Vector3(0, 0, 0), new Vector3(1, 0, -1), 1.5f));
+        Assert.False(Utilities.WithinSquareDistance(new Vector3(0, 0, 0), new Vector3(0, 0, 2), 1.5f));
     }
 
     [Fact]
