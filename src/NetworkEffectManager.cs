@@ -36,6 +36,7 @@ public class NetworkEffectManager : MonoSingleton<NetworkEffectManager>
         {
             Debug.LogError("Client unassigned in PlayerSpawner.");
             Application.Quit();
+            return;
         }
 
         // Register event for when message recieved.
@@ -88,12 +89,6 @@ public class NetworkEffectManager : MonoSingleton<NetworkEffectManager>
 
             int id = reader.ReadInt32();
 
-            // Don't create the effect if it already exists.
-            if (PlayerEffects.TryGetValue(id, out EffectBehaviour newEffect))
-            {
-                return;
-            }
-
             float x = reader.ReadSingle();
             float z = reader.ReadSingle();
             float heading_x = reader.ReadSingle();
@@ -103,6 +98,12 @@ public class NetworkEffectManager : MonoSingleton<NetworkEffectManager>
 
             // Effect's time alive when spawned.
             int timeFiredOffset = reader.ReadInt32();
+
+            // Don't create the effect if it already exists; the next record is read on.
+            if (PlayerEffects.TryGetValue(id, out EffectBehaviour newEffect))
+            {
+                continue;
+            }
 
             Vector2 heading = new Vector2(heading_x, heading_y);
             Vector2 velocity = new Vector2(velocity_x, velocity_y);
@@ -155,12 +156,6 @@ public class NetworkEffectManager : MonoSingleton<NetworkEffectManager>
 
             int id = reader.ReadInt32();
 
-            // Don't create the effect if it already exists.
-            if (EnemyEffects.TryGetValue(id, out EffectBehaviour newEffect))
-            {
-                return;
-            }
-
             float x = reader.ReadSingle();
             float z = reader.ReadSingle();
             float heading_x = reader.ReadSingle();
@@ -170,6 +165,12 @@ public class NetworkEffectManager : MonoSingleton<NetworkEffectManager>
 
             // Effect's time alive when spawned.
             int timeFiredOffset = reader.ReadInt32();
+
+            // Don't create the effect if it already exists; the next record is read on.
+            if (EnemyEffects.TryGetValue(id, out EffectBehaviour newEffect))
+            {
+                continue;
+            }
 
             Vector2 heading = new Vector2(heading_x, heading_y);
             Vector2 velocity = new Vector2(velocity_x, velocity_y);

@@ -4,7 +4,8 @@
  * create an enemy object with its radius and a white color, remove it with or without death
  * particles, queue timestamped positions for interpolation, or show a yellow floating damage
  * number. All handlers find enemies through EnemyObjects, keyed by the server's enemy id, and
- * return without effect for ids not present.
+ * return without effect for ids not present (a move skips that record); a spawn for an id
+ * present is ignored.
  */
 using DarkRift;
 using UnityEngine;
@@ -31,6 +32,7 @@ public class NetworkEnemyManager : MonoSingleton<NetworkEnemyManager>
         {
             Debug.LogError("Client unassigned in EnemySpawner.");
             Application.Quit();
+            return;
         }
 
         // Register event for when message recieved.
@@ -73,6 +75,12 @@ public class NetworkEnemyManager : MonoSingleton<NetworkEnemyManager>
         int id              = reader.ReadInt32();
         Vector3 position    = new Vector3(reader.ReadSingle(), 0.0f, reader.ReadSingle());
         float radius        = reader.ReadSingle();
+
+        // Don't create the enemy if it already exists.
+        if(EnemyObjects.ContainsKey(id))
+        {
+            return;
+        }
 
         // Create the enemy.
         var spawnedEnemy = Instantiate(prefab, position, Quaternion.identity);
@@ -121,46 +129,50 @@ public class NetworkEnemyManager : MonoSingleton<NetworkEnemyManager>
 
     void MoveEnemy(DarkRiftReader reader)
     {
-        // A record is 12 bytes: a 4-byte id and two 4-byte floats for x and z.
+        // A record is 12 bytes: a 4-byte id and two 4-byte floats for x and z; each is applied in
+        // turn.
         if(reader.Length % 12 != 0)
         {
             Debug.LogWarning("Received malformed movement packet. " + reader.Length);
             return;
         }
 
-        int id              = reader.ReadInt32();
-        Vector3 newPosition = new Vector3(reader.ReadSingle(), 0.0f, reader.ReadSingle());
-
-        EnemyObject enemyObject;
-
-        // Attempt to update predicted position.
-        if(!EnemyObjects.TryGetValue(id, out enemyObject))
+        while (reader.Position < reader.Length)
         {
-            return;
-        }
+            int id              = reader.ReadInt32();
+            Vector3 newPosition = new Vector3(reader.ReadSingle(), 0.0f, reader.ReadSingle());
+
+            EnemyObject enemyObject;
+
+            // Attempt to update predicted position.
+            if(!EnemyObjects.TryGetValue(id, out enemyObject))
+            {
+                continue;
+            }
         
-        // Calculate estimated travel distance.
-        Vector3 travelDistance = newPosition - enemyObject.lastPosition;
+            // Calculate estimated travel distance.
+            Vector3 travelDistance = newPosition - enemyObject.lastPosition;
 
-        // Interpolation is selected here, so the position is not applied directly. It is appended
-        // to the enemy's PositionBuffer, stamped with the local receive time in Unix milliseconds.
-        Lag lag = Lag.Interpolation;
+            // Interpolation is selected here, so the position is not applied directly. It is appended
+            // to the enemy's PositionBuffer, stamped with the local receive time in Unix milliseconds.
+            Lag lag = Lag.Interpolation;
 
-        switch(lag)
-        {
-            // Just set the position.
-            case Lag.None:
+            switch(lag)
+            {
+                // Just set the position.
+                case Lag.None:
 
-                enemyObject.transform.position = newPosition;
+                    enemyObject.transform.position = newPosition;
 
-                break;
-            case Lag.Interpolation:
+                    break;
+                case Lag.Interpolation:
 
-                long oldestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                    long oldestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
-                enemyObject.PositionBuffer.Add(new PositionTimestamp(oldestTimeStamp, newPosition));
+                    enemyObject.PositionBuffer.Add(new PositionTimestamp(oldestTimeStamp, newPosition));
 
-                break;
+                    break;
+            }
         }
     }
 

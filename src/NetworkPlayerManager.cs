@@ -40,12 +40,13 @@ public class NetworkPlayerManager : MonoSingleton<NetworkPlayerManager>
 
     /// <summary>
     /// Each missing reference is logged and the application is asked to quit, which the Editor
-    /// ignores; the handler is still attached afterwards.
+    /// ignores; the handler is still attached afterwards, unless the client itself is missing.
     /// </summary>
     private void Awake() {
         if(MonoSingleton<UnityClient>.Instance == null) {
             Debug.LogError("Client unassigned in PlayerSpawner.");
             Application.Quit();
+            return;
         }
 
         if(controllablePrefab == null) {

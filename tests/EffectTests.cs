@@ -41,11 +41,21 @@ public class EffectTests
             Assert.True(fireball == null);
             Assert.False(NetworkEffectManager.Instance.PlayerEffects.ContainsKey(10));
 
+            // A record for a known id is skipped; the records after it still spawn.
+            game.ServerSays("SpawnPlayerEffect u:0 i:11 f:0 f:0 f:1 f:0 f:0 f:0 i:0 u:0 i:13 f:62 f:62 f:1 f:0 f:0 f:0 i:0");
+            Assert.Same(spikes, NetworkEffectManager.Instance.PlayerEffects[11]);
+            Assert.Equal(new Vector3(62, 0.5f, 62), NetworkEffectManager.Instance.PlayerEffects[13].transform.position);
+
             // Enemy effects keep their own table, so the same id can stand in both.
             game.ServerSays("SpawnEnemyEffect u:0 i:11 f:62 f:62 f:1 f:0 f:0 f:0 i:0");
-            Assert.StartsWith("Slash", NetworkEffectManager.Instance.EnemyEffects[11].name);
+            EffectBehaviour slash = NetworkEffectManager.Instance.EnemyEffects[11];
+            Assert.StartsWith("Slash", slash.name);
             Assert.Same(spikes, NetworkEffectManager.Instance.PlayerEffects[11]);
+            game.ServerSays("SpawnEnemyEffect u:0 i:11 f:0 f:0 f:1 f:0 f:0 f:0 i:0 u:0 i:12 f:61 f:61 f:1 f:0 f:0 f:0 i:0");
+            Assert.Same(slash, NetworkEffectManager.Instance.EnemyEffects[11]);
+            Assert.Equal(new Vector3(61, 0.5f, 61), NetworkEffectManager.Instance.EnemyEffects[12].transform.position);
             game.ServerSays("DespawnEnemyEffect i:11");
+            game.ServerSays("DespawnEnemyEffect i:12");
             Assert.Empty(NetworkEffectManager.Instance.EnemyEffects);
 
             game.ServerSays("SpawnPlayerEffect u:1 i:12 f:64 f:66");

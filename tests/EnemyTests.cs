@@ -16,11 +16,14 @@ public class EnemyTests
             Assert.Equal("Enemy 5", enemy.name);
             Assert.Equal(new Vector3(1.5f, 1.5f, 1.5f), enemy.transform.localScale);
 
-            Assert.True(game.Server.Send("MoveEnemy i:5 f:66 f:67"));
+            game.ServerSays("SpawnEnemy i:7 f:60 f:60 f:0.5");
+            Assert.True(game.Server.Send("MoveEnemy i:5 f:66 f:67 i:7 f:60 f:62"));
             game.Frames(6);
             Assert.InRange(enemy.transform.position.z, 64.01f, 66.9f);
             game.Frames(60);
             Assert.Equal(new Vector3(66, 0, 67), enemy.transform.position);
+            Assert.Equal(new Vector3(60, 0, 62), NetworkEnemyManager.Instance.EnemyObjects[7].transform.position);
+            game.ServerSays("DespawnEnemy i:7 b:0");
 
             SpriteRenderer sprite = Game.ChildOf<SpriteRenderer>(enemy);
             Material normal = sprite.material;
