@@ -9,12 +9,12 @@ public class CollisionTests
     static T Entity<T>(float x, float radius) where T : BaseCollider
     {
         GameObject entity = new GameObject("entity");
-        entity.transform.position = new Vector3(x, 0, 0);
         PlayerObject player = entity.AddComponent<PlayerObject>();
         player.SetRadius(radius);
         player.enabled = false;
         LineRenderer outline = Scenes.Child<LineRenderer>(entity, "collider");
         outline.startColor = Color.green;
+        entity.transform.position = new Vector3(x, 0, 0);
         return outline.gameObject.AddComponent<T>();
     }
 
@@ -62,6 +62,8 @@ public class CollisionTests
     {
         PlayerLoop.NewScene();
         EnemyCollider enemy = Entity<EnemyCollider>(0, 0.5f);
+        EnemyCollider apart = Entity<EnemyCollider>(-3, 0.5f);
+        EnemyCollider behind = Entity<EnemyCollider>(1.6f, 0.5f);
         GameObject effect = new GameObject("effect");
         effect.transform.position = new Vector3(0.8f, 0, 0);
         effect.AddComponent<LineRenderer>().startColor = Color.green;
@@ -69,14 +71,32 @@ public class CollisionTests
         PlayerLoop.LoadScene();
         PlayerLoop.RunFrame();
 
+        // Every enemy it overlaps is hit, and a miss among them leaves the outline red.
         List<EnemyCollider> hit = collider.CheckEnemyCollision(Vector2.zero);
-        Assert.Equal(new[] { enemy }, hit);
+        Assert.Equal(new[] { enemy, behind }, hit);
         Assert.Equal(Color.red, effect.GetComponent<LineRenderer>().startColor);
 
         effect.transform.position = new Vector3(3, 0, 0);
         PlayerLoop.RunFrame();
         Assert.Empty(collider.CheckEnemyCollision(Vector2.zero));
         Assert.Equal(Color.green, effect.GetComponent<LineRenderer>().startColor);
+    }
+
+    [Fact]
+    public void PlayerEffectConeReachesTheEdgeOfItsWholeAngle()
+    {
+        PlayerLoop.NewScene();
+        // A small enemy 42 degrees off the cone's axis, inside its 45-degree half angle.
+        EnemyCollider enemy = Entity<EnemyCollider>(0, 0.02f);
+        enemy.transform.parent.position = new Vector3(0.6f * Mathf.Sin(42 * Mathf.Deg2Rad), 0, 0.6f * Mathf.Cos(42 * Mathf.Deg2Rad));
+        GameObject effect = new GameObject("effect");
+        effect.AddComponent<LineRenderer>().startColor = Color.green;
+        PlayerEffectConeCollider cone = effect.AddComponent<PlayerEffectConeCollider>();
+        cone.Initialize();
+        PlayerLoop.LoadScene();
+        PlayerLoop.RunFrame();
+
+        Assert.Equal(new[] { enemy }, cone.CheckEnemyCollision(Vector2.zero));
     }
 
     [Fact]

@@ -27,12 +27,12 @@ namespace Scripts.Collision
             referencePoints = new List<Vector2>();
             referencePoints.Add(Vector2.zero);
 
-            // Integer division sets the range of i; for seg 5 and a 45, i runs -2..2, giving
-            // angles of -18, -9, 0, 9 and 18 degrees, each placed at (sin, cos) times radius.
-            for (int i = -segments / 2; i < segments / 2 + 1; i++)
+            // The seg + 1 arc points span the whole angle; for seg 5 and a 45 they lie at -22.5,
+            // -13.5, -4.5, 4.5, 13.5 and 22.5 degrees, each placed at (sin, cos) times radius.
+            for (int i = 0; i <= segments; i++)
             {
-                var sin = Mathf.Sin(Mathf.Deg2Rad * (i * angle / segments)) * radius;
-                var cos = Mathf.Cos(Mathf.Deg2Rad * (i * angle / segments)) * radius;
+                var sin = Mathf.Sin(Mathf.Deg2Rad * (i * angle / segments - angle / 2)) * radius;
+                var cos = Mathf.Cos(Mathf.Deg2Rad * (i * angle / segments - angle / 2)) * radius;
 
                 referencePoints.Add(new Vector2(sin, cos));
             }

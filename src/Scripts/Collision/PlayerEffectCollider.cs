@@ -46,13 +46,11 @@ namespace Scripts.Collision
                     }
 
                     list.Add(enemyCollider);
-                    // The break caps the result at one enemy, the first in scene-search order that
-                    // intersects.
-                    break;
                 }
                 else
                 {
-                    if (lineRenderer.startColor == Color.red)
+                    // The outline stays red once any enemy in this call is hit.
+                    if (list.Count == 0 && lineRenderer.startColor == Color.red)
                     {
                         lineRenderer.startColor = Color.green;
                         lineRenderer.endColor = Color.green;
