@@ -56,7 +56,7 @@ public class EntityAnimator : MonoBehaviour
 
         Vector3 cameraVector = entityObject.CameraVector().normalized;
         Vector3 facingHeading = entityObject.FacingHeading.normalized;
-        Vector3 movementHeading = entityObject.MovementHeading.normalized;
+        Vector3 movementHeading = new Vector3(entityObject.MovementHeading.x, 0, entityObject.MovementHeading.y).normalized;
 
         Vector3 deltaHeading = facingHeading - movementHeading;
 

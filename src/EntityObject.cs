@@ -139,6 +139,7 @@ public abstract class EntityObject : MonoBehaviour
             // rather than jump.
             this.transform.position = Vector3.MoveTowards(this.transform.position, PositionBuffer[0].Position, Time.deltaTime * Speed);
         }
+        this.movePosition = this.transform.position;
 
         this.DistanceMoved = (transform.position - lastPosition).magnitude;
     }

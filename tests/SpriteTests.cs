@@ -18,6 +18,9 @@ public class SpriteTests
             Assert.True(game.Server.Send("MoveEnemy i:5 f:66 f:66"));
             game.Frames(6);
             Assert.StartsWith("goblin_grunt_run_u_", sprite.sprite.name);
+            // The movement heading is the last step, northward.
+            Assert.True(enemy.MovementHeading.y > 0);
+            Assert.Equal(0, enemy.MovementHeading.x, 4);
             game.Frames(40);
             Assert.StartsWith("goblin_grunt_idle_u_", sprite.sprite.name);
 
