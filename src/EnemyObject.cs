@@ -14,7 +14,7 @@ public class EnemyObject : EntityObject
 
     private void Start()
     {
-        this.sprites = MonoSingleton<SpriteDatabase>.Instance.Entity["goblin_grunt"];
+        this.sprites = SpriteDatabase.Instance.Entity["goblin_grunt"];
     }
 
     private float renderDistance = 16;

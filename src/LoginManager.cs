@@ -121,7 +121,7 @@ public class LoginManager : MonoSingleton<LoginManager>
         // The client stays inactive until Login has copied the configured address and port onto it
         // and activated it.
         MonoSingleton<UnityClient>.Instance.gameObject.SetActive(false);
-        MonoSingleton<CameraOrbit>.Instance.enabled = false;
+        CameraOrbit.Instance.enabled = false;
     }
 
     private void Start()
@@ -269,7 +269,7 @@ public class LoginManager : MonoSingleton<LoginManager>
     {
         // Disconnect from the server.
         MonoSingleton<UnityClient>.Instance.gameObject.SetActive(false);
-        MonoSingleton<CameraOrbit>.Instance.enabled = true;
+        CameraOrbit.Instance.enabled = true;
 
         // Unload the game world scene.
         SceneManager.UnloadSceneAsync("World");
@@ -303,7 +303,7 @@ public class LoginManager : MonoSingleton<LoginManager>
         {
             Debug.Log("Connected.");
 
-            MonoSingleton<CameraOrbit>.Instance.enabled = true;
+            CameraOrbit.Instance.enabled = true;
 
             Debug.Log("Loading World...");
         }

@@ -37,19 +37,19 @@ public class MessageHandler : MonoSingleton<MessageHandler>
                 // The tag is passed in the sender argument. The shown ParseMessage methods ignore
                 // that argument and read the tag from the message again, and tags not listed here
                 // are dropped.
-                MonoSingleton<NetworkPlayerManager>.Instance.ParseMessage(tag, e);
+                NetworkPlayerManager.Instance.ParseMessage(tag, e);
                 break;
             case Tag.SpawnEnemy:
             case Tag.MoveEnemy:
             case Tag.DespawnEnemy:
             case Tag.SpawnEnemyCombatText:
-                MonoSingleton<NetworkEnemyManager>.Instance.ParseMessage(tag, e);
+                NetworkEnemyManager.Instance.ParseMessage(tag, e);
                 break;
             case Tag.SpawnEnemyEffect:
             case Tag.DespawnEnemyEffect:
             case Tag.SpawnPlayerEffect:
             case Tag.DespawnPlayerEffect:
-                MonoSingleton<NetworkEffectManager>.Instance.ParseMessage(tag, e);
+                NetworkEffectManager.Instance.ParseMessage(tag, e);
                 break;
         }
     }

@@ -97,8 +97,8 @@ public class PlayerController : MonoSingleton<PlayerController>
         lastPosition = transform.position;
         lastSentPosition = transform.position;
 
-        MonoSingleton<CameraOrbit>.Instance.Target = transform;
-        MonoSingleton<CameraOrbit>.Instance.transform.position = transform.position;
+        CameraOrbit.Instance.Target = transform;
+        CameraOrbit.Instance.transform.position = transform.position;
         // The Controller setter also flags the PlayerObject as client controlled.
         playerObject.Controller = this;
     }
@@ -152,7 +152,7 @@ public class PlayerController : MonoSingleton<PlayerController>
         switch (currentPlatform) {
             case Platform.Android:
             case Platform.IOS:
-                movementAxis = MonoSingleton<TouchGamepad>.Instance.MovementJoystick.Axis;
+                movementAxis = TouchGamepad.Instance.MovementJoystick.Axis;
                 break;
             default:
                 movementAxis = new Vector2(Input.GetAxis("Horizontal"), Input.GetAxis("Vertical"));
@@ -161,7 +161,7 @@ public class PlayerController : MonoSingleton<PlayerController>
 
         // Forward is the flattened direction from the camera to the player, so pushing up always
         // moves away from the camera.
-        Vector3 camToPlayer = new Vector3(transform.position.x - MonoSingleton<CameraOrbit>.Instance.TruePosition.x, 0f, transform.position.z - MonoSingleton<CameraOrbit>.Instance.TruePosition.z);
+        Vector3 camToPlayer = new Vector3(transform.position.x - CameraOrbit.Instance.TruePosition.x, 0f, transform.position.z - CameraOrbit.Instance.TruePosition.z);
         Vector3 forward = new Vector3(camToPlayer.normalized.x, 0, camToPlayer.normalized.z);
         // Vector2.Perpendicular turns (x, y) into (-y, x); negating it gives (y, -x), the
         // right-hand side, so forward (0, 0, 1) yields right (1, 0, 0).
@@ -253,7 +253,7 @@ public class PlayerController : MonoSingleton<PlayerController>
         float distance = 0.25f;
         float attackSpeed = 0f;
 
-        if (MonoSingleton<CameraOrbit>.Instance.FreeCam) {
+        if (CameraOrbit.Instance.FreeCam) {
             return;
         }
 
@@ -293,7 +293,7 @@ public class PlayerController : MonoSingleton<PlayerController>
         switch (currentPlatform) {
             case Platform.Android:
             case Platform.IOS:
-                mouseWorldPosition = transform.position + new Vector3(worldHeading.x, 0.1f, worldHeading.z) * MonoSingleton<TouchGamepad>.Instance.MovementJoystick.Axis.magnitude * 8f;
+                mouseWorldPosition = transform.position + new Vector3(worldHeading.x, 0.1f, worldHeading.z) * TouchGamepad.Instance.MovementJoystick.Axis.magnitude * 8f;
                 mouseHeading = (mouseWorldPosition - transform.position).normalized;
                 return;
             default:

@@ -20,7 +20,7 @@ public class PlayerObject : EntityObject
     }
 
     private void Start() {
-        sprites = MonoSingleton<SpriteDatabase>.Instance.Entity["rogue"];
+        sprites = SpriteDatabase.Instance.Entity["rogue"];
     }
 
     public void ApplyMovementInput(MovementInput input) {

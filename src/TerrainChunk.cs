@@ -26,11 +26,11 @@ public class Terrain
 
         CurrentBiome = GetBiome(x, y, c);
 
-        PaletteValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
-        FoliageValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
-        ClimateValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
+        PaletteValue = TerrainManager.Instance.GetPerlinValue(x, y);
+        FoliageValue = TerrainManager.Instance.GetPerlinValue(x, y);
+        ClimateValue = TerrainManager.Instance.GetPerlinValue(x, y);
 
-        PerlinValue = MonoSingleton<TerrainManager>.Instance.GetPerlinValue(x, y);
+        PerlinValue = TerrainManager.Instance.GetPerlinValue(x, y);
 
         TerrainColor = GetTerrainColor(c);
         TerrainUV = GetTerrainSpriteUV();
@@ -48,21 +48,21 @@ public class Terrain
     {
         if (c.r == c.g && c.g == c.b)
         {
-            if (c.r < MonoSingleton<BiomeManager>.Instance.Ocean.MaximumAltitude)
+            if (c.r < BiomeManager.Instance.Ocean.MaximumAltitude)
             {
-                return MonoSingleton<BiomeManager>.Instance.Ocean;
+                return BiomeManager.Instance.Ocean;
             }
-            else if (c.r < MonoSingleton<BiomeManager>.Instance.Desert.MaximumAltitude)
+            else if (c.r < BiomeManager.Instance.Desert.MaximumAltitude)
             {
-                return MonoSingleton<BiomeManager>.Instance.Desert;
+                return BiomeManager.Instance.Desert;
             }
-            else if (c.r < MonoSingleton<BiomeManager>.Instance.Grassland.MaximumAltitude)
+            else if (c.r < BiomeManager.Instance.Grassland.MaximumAltitude)
             {
-                return MonoSingleton<BiomeManager>.Instance.Grassland;
+                return BiomeManager.Instance.Grassland;
             }
         }
 
-        return MonoSingleton<BiomeManager>.Instance.Grassland;
+        return BiomeManager.Instance.Grassland;
     }
 
     private Vector2 GetTerrainSpriteUV()
@@ -70,13 +70,13 @@ public class Terrain
         switch (CurrentBiome.Palette)
         {
             case Biome.PaletteType.Ocean:
-                return MonoSingleton<BiomeManager>.Instance.Ocean.GetTerrainSpriteUV(PaletteValue);
+                return BiomeManager.Instance.Ocean.GetTerrainSpriteUV(PaletteValue);
             case Biome.PaletteType.Desert:
-                return MonoSingleton<BiomeManager>.Instance.Desert.GetTerrainSpriteUV(PaletteValue);
+                return BiomeManager.Instance.Desert.GetTerrainSpriteUV(PaletteValue);
             case Biome.PaletteType.Grassland:
-                return MonoSingleton<BiomeManager>.Instance.Grassland.GetTerrainSpriteUV(PaletteValue);
+                return BiomeManager.Instance.Grassland.GetTerrainSpriteUV(PaletteValue);
             default:
-                return MonoSingleton<BiomeManager>.Instance.Grassland.GetTerrainSpriteUV(PaletteValue);
+                return BiomeManager.Instance.Grassland.GetTerrainSpriteUV(PaletteValue);
         }
     }
 
@@ -91,16 +91,16 @@ public class Terrain
             switch(CurrentBiome.Palette)
             {
                 case Biome.PaletteType.Ocean:
-                    maxAlt = MonoSingleton<BiomeManager>.Instance.Ocean.MaximumAltitude;
+                    maxAlt = BiomeManager.Instance.Ocean.MaximumAltitude;
                     break;
                 case Biome.PaletteType.Desert:
-                    maxAlt = MonoSingleton<BiomeManager>.Instance.Desert.MaximumAltitude;
+                    maxAlt = BiomeManager.Instance.Desert.MaximumAltitude;
                     break;
                 case Biome.PaletteType.Grassland:
-                    maxAlt = MonoSingleton<BiomeManager>.Instance.Grassland.MaximumAltitude;
+                    maxAlt = BiomeManager.Instance.Grassland.MaximumAltitude;
                     break;
                 default:
-                    maxAlt = MonoSingleton<BiomeManager>.Instance.Grassland.MaximumAltitude;
+                    maxAlt = BiomeManager.Instance.Grassland.MaximumAltitude;
                     break;
             }
         }

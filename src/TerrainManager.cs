@@ -75,7 +75,7 @@ public class TerrainManager : MonoSingleton<TerrainManager>
 
         pixels = universe.texture.GetPixels();
 
-        TERRAIN_POOL_SIZE = (1 + MonoSingleton<CameraOrbit>.Instance.TerrainRenderDistance * 2) * (1 + MonoSingleton<CameraOrbit>.Instance.TerrainRenderDistance * 2);
+        TERRAIN_POOL_SIZE = (1 + CameraOrbit.Instance.TerrainRenderDistance * 2) * (1 + CameraOrbit.Instance.TerrainRenderDistance * 2);
         SCENERY_POOL_SIZE = TERRAIN_POOL_SIZE * WorldChunk.TerrainSize * WorldChunk.TerrainSize;
 
         Preload(terrainPrefab, TERRAIN_POOL_SIZE);
@@ -92,7 +92,7 @@ public class TerrainManager : MonoSingleton<TerrainManager>
 
     public void InitializeChunks(Vector3 position)
     {
-        int renderDistance = MonoSingleton<CameraOrbit>.Instance.TerrainRenderDistance;
+        int renderDistance = CameraOrbit.Instance.TerrainRenderDistance;
         for (int y = -renderDistance; y <= renderDistance; y++)
         {
             for (int x = -renderDistance; x <= renderDistance; x++)
@@ -164,7 +164,7 @@ public class TerrainManager : MonoSingleton<TerrainManager>
         List<Vector2Int> prevMatrix = new List<Vector2Int>();
         List<Vector2Int> nextMatrix = new List<Vector2Int>();
 
-        int renderDistance = MonoSingleton<CameraOrbit>.Instance.TerrainRenderDistance;
+        int renderDistance = CameraOrbit.Instance.TerrainRenderDistance;
         for (int y = -renderDistance; y <= renderDistance; y++)
         {
             for (int x = -renderDistance; x <= renderDistance; x++)
@@ -266,7 +266,7 @@ public class TerrainManager : MonoSingleton<TerrainManager>
         List<Vector2Int> prevMatrix = new List<Vector2Int>();
         List<Vector2Int> nextMatrix = new List<Vector2Int>();
 
-        int renderDistance = MonoSingleton<CameraOrbit>.Instance.SceneryRenderDistance;
+        int renderDistance = CameraOrbit.Instance.SceneryRenderDistance;
         for (int y = -renderDistance; y <= renderDistance; y++)
         {
             for (int x = -renderDistance; x <= renderDistance; x++)
