@@ -105,9 +105,9 @@ public class BillboardSprite : MonoBehaviour
            // from degrees to radians and lifted by height. The flattened camera direction then
            // pushes it one unit toward the camera.
            Vector3 offsetVector = new Vector3(
-               Mathf.Cos(0.017453292f * zRotation) * radius,
+               Mathf.Cos(Mathf.Deg2Rad * zRotation) * radius,
                height,
-               Mathf.Sin(0.017453292f * zRotation) * radius
+               Mathf.Sin(Mathf.Deg2Rad * zRotation) * radius
            );
 
            transform.rotation = Quaternion.Euler(transform.rotation.eulerAngles.x, transform.rotation.eulerAngles.y, -angleOfRotation - zRotationOffset);

@@ -103,7 +103,7 @@ public class EffectBehaviour : MonoBehaviour
 
     private void Rotate() {
         // The roll is the heading's angle in degrees from the x axis: heading (0, 1) gives 90.
-        this.billboardSprite.ZRotation = Mathf.Atan2(this.heading.y, this.heading.x) * 57.29578f;
+        this.billboardSprite.ZRotation = Mathf.Atan2(this.heading.y, this.heading.x) * Mathf.Rad2Deg;
     }
 
     private void OnDestroy() {
