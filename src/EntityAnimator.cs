@@ -60,7 +60,7 @@ public class EntityAnimator : MonoBehaviour
 
         Vector3 deltaHeading = facingHeading - movementHeading;
 
-        float dot = Vector3.Angle(cameraVector, facingHeading);
+        float angle = Vector3.Angle(cameraVector, facingHeading);
 
         // A large gap between the normalized facing and movement vectors marks movement against
         // the facing, which plays the run cycle backward.
@@ -81,11 +81,11 @@ public class EntityAnimator : MonoBehaviour
 
         // Vector3.Angle returns 0 to 180 degrees. Up to 60 shows the right-facing set, 60 to 120
         // shows up or down by the cross product's sign, and beyond 120 shows the left set.
-        if(dot <= 60 && dot > -60)
+        if(angle <= 60 && angle > -60)
         {
             directionState = DirectionState.Right;
         }
-        else if (dot <= 120 && dot > 60)
+        else if (angle <= 120 && angle > 60)
         {
             if(cross.y > 0)
                 directionState = DirectionState.Up;
