@@ -38,7 +38,6 @@ public class CameraOrbit : MonoSingleton<CameraOrbit>
 
     private void Start()
     {
-        float Mousex = Input.mousePosition.x;
         // Seeded so the first LateUpdate sees a change and calls LoadWorldChunks, unless the
         // watched position's chunk is itself (-1, -1).
         lastWorldPosition = new Vector2Int(-1, -1);

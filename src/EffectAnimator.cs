@@ -66,7 +66,7 @@ public class EffectAnimator : MonoBehaviour
     {
         int currentFrame = CurrentFrame(sprites);
         if(currentFrame > -1) {
-            currentSprite = sprites[CurrentFrame(sprites)];
+            currentSprite = sprites[currentFrame];
             spriteRenderer.sprite = currentSprite;
         } else {
             // Once hidden, the renderer is not re-enabled by this component.

@@ -150,9 +150,6 @@ public class NetworkEnemyManager : MonoSingleton<NetworkEnemyManager>
                 continue;
             }
         
-            // Calculate estimated travel distance.
-            Vector3 travelDistance = newPosition - enemyObject.lastPosition;
-
             // Interpolation is selected here, so the position is not applied directly. It is appended
             // to the enemy's PositionBuffer, stamped with the local receive time in Unix milliseconds.
             Lag lag = Lag.Interpolation;
@@ -167,9 +164,9 @@ public class NetworkEnemyManager : MonoSingleton<NetworkEnemyManager>
                     break;
                 case Lag.Interpolation:
 
-                    long oldestTimeStamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
+                    long timestamp = DateTimeOffset.UtcNow.ToUnixTimeMilliseconds();
 
-                    enemyObject.PositionBuffer.Add(new PositionTimestamp(oldestTimeStamp, newPosition));
+                    enemyObject.PositionBuffer.Add(new PositionTimestamp(timestamp, newPosition));
 
                     break;
             }

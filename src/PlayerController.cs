@@ -51,7 +51,7 @@ public class PlayerController : MonoSingleton<PlayerController>
     /// </summary>
     private float movementCooldown = 1f / 16f;
     private float lastMovementTime;
-    const byte MOVEMENT_TAG = (0 + 1);
+    const byte MOVEMENT_TAG = 1;
 
     public Vector3 MouseHeading { get { return mouseHeading; } }
 
@@ -250,9 +250,6 @@ public class PlayerController : MonoSingleton<PlayerController>
     /// only when the free camera is off and actionCooldown has passed.
     /// </summary>
     private void GetActionInput() {
-        float distance = 0.25f;
-        float attackSpeed = 0f;
-
         if (CameraOrbit.Instance.FreeCam) {
             return;
         }

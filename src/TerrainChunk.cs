@@ -109,7 +109,7 @@ public class Terrain
             return Color.white;
         }
 
-        float luminance = minLight + (float)c.r / (float)maxAlt * (1f - minLight);
+        float luminance = minLight + c.r / maxAlt * (1f - minLight);
 
         return new Color(luminance, luminance, luminance);
     }

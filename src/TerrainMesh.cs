@@ -173,8 +173,8 @@ public class TerrainMesh : MonoBehaviour
         //------------------
         for (int i = 0; i < pixels.Length; i++) // For Each Pixel (Tile)
         {
-            int x = (int)(i % WorldChunk.TerrainSize);
-            int z = (int)(i / WorldChunk.TerrainSize);
+            int x = i % WorldChunk.TerrainSize;
+            int z = i / WorldChunk.TerrainSize;
 
             Terrain t = new Terrain(
                 (int)this.transform.position.x + x,
