@@ -33,23 +33,20 @@ namespace UnityEngine
 
         public static T FindObjectOfType<T>() where T : Object
         {
-            foreach (var go in PlayerLoop.Objects)
-            {
-                if (go.destroyed || !go.activeInHierarchy || go.IsPrefab) continue;
-                foreach (var c in go.components) if (c is T t && !c.destroyed) return t;
-            }
+            foreach (var t in SceneComponents<T>()) return t;
             return null;
         }
 
-        public static T[] FindObjectsOfType<T>() where T : Object
+        public static T[] FindObjectsOfType<T>() where T : Object => new List<T>(SceneComponents<T>()).ToArray();
+
+        // The live components of type T on active scene objects, in creation order.
+        static IEnumerable<T> SceneComponents<T>() where T : Object
         {
-            var found = new List<T>();
             foreach (var go in PlayerLoop.Objects)
             {
                 if (go.destroyed || !go.activeInHierarchy || go.IsPrefab) continue;
-                foreach (var c in go.components) if (c is T t && !c.destroyed) found.Add(t);
+                foreach (var c in go.components) if (c is T t && !c.destroyed) yield return t;
             }
-            return found.ToArray();
         }
     }
 

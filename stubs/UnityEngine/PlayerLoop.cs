@@ -28,17 +28,8 @@ namespace UnityEngine
         {
             loading = true;
             inFrame = false;
-            foreach (var go in Objects.ToArray())
-            {
-                if (go.destroyed) continue;
-                foreach (var c in go.components.ToArray())
-                    if (c is MonoBehaviour mb && mb.awakened && !mb.destroyed) Invoke(mb, Lookup(mb.GetType()).OnDestroy);
-            }
-            foreach (var go in Objects)
-            {
-                go.destroyed = true;
-                foreach (var c in go.components) c.destroyed = true;
-            }
+            foreach (var go in Objects.ToArray()) if (!go.destroyed) CallOnDestroy(go);
+            foreach (var go in Objects) MarkDestroyed(go);
             Objects.Clear(); Cameras.Clear(); Coroutines.Clear(); destroys.Clear();
             pendingStart.Clear(); updates.Clear(); fixedUpdates.Clear(); lateUpdates.Clear();
             Time.Reset();
@@ -275,16 +266,10 @@ namespace UnityEngine
             {
                 var all = new List<GameObject>();
                 Collect(go, all);
-                foreach (var g in all)
-                    foreach (var c in g.components.ToArray())
-                        if (c is MonoBehaviour mb && mb.awakened && !mb.destroyed) Invoke(mb, Lookup(mb.GetType()).OnDestroy);
+                foreach (var g in all) CallOnDestroy(g);
                 go.transform.parentTransform?.children.Remove(go.transform);
                 go.transform.parentTransform = null;
-                foreach (var g in all)
-                {
-                    g.destroyed = true;
-                    foreach (var c in g.components) c.destroyed = true;
-                }
+                foreach (var g in all) MarkDestroyed(g);
             }
             else if (obj is Transform)
                 Debug.LogError("Destroying the transform component is not permitted. Destroy the GameObject instead.");
@@ -295,6 +280,19 @@ namespace UnityEngine
                 comp.destroyed = true;
             }
             else obj.destroyed = true;
+        }
+
+        // OnDestroy for the behaviours of go that have had Awake and are not destroyed yet.
+        static void CallOnDestroy(GameObject go)
+        {
+            foreach (var c in go.components.ToArray())
+                if (c is MonoBehaviour mb && mb.awakened && !mb.destroyed) Invoke(mb, Lookup(mb.GetType()).OnDestroy);
+        }
+
+        static void MarkDestroyed(GameObject go)
+        {
+            go.destroyed = true;
+            foreach (var c in go.components) c.destroyed = true;
         }
 
         static void Collect(GameObject go, List<GameObject> all)
