@@ -187,7 +187,7 @@ namespace GameServer
         private void Handle(Peer from, Message message)
         {
             Tag tag = (Tag)message.Tag;
-            string tagName = Enum.IsDefined(tag) ? tag.ToString() : "tag " + message.Tag;
+            string tagName = TagName(tag);
             if (message.IsPingMessage)
             {
                 Print("received " + tagName + " ping from client " + from.Id);
@@ -263,7 +263,7 @@ namespace GameServer
             Tag tag = (Tag)message.Tag;
             string layout = null;
             if (values == null && Sent.TryGetValue(tag, out layout)) values = Decode(message, layout);
-            Print("sent " + (Enum.IsDefined(tag) ? tag.ToString() : "tag " + message.Tag)
+            Print("sent " + TagName(tag)
                 + (list.Count == 0 ? " to no client" : (list.Count == 1 ? " to client " : " to clients ") + string.Join(", ", list.Select(p => p.Id)))
                 + ": " + (values ?? message.DataLength + " bytes"));
             foreach (Peer peer in list)
@@ -308,6 +308,8 @@ namespace GameServer
                 return r.Position == r.Length ? string.Join(" ", parts) : null;
             }
         }
+
+        private static string TagName(Tag tag) => Enum.IsDefined(tag) ? tag.ToString() : "tag " + (ushort)tag;
 
         private void Print(string line) => log.WriteLine(line);
     }
